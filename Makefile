@@ -1,4 +1,5 @@
 PACKAGES = mono-devel mono-fastcgi-server4 nginx-light mariadb-server
+MONO = fastcgi-mono-server4 /applications=/:$(CURDIR)/src /socket=tcp:127.0.0.1:9000 > mono.log 2>&1 & echo $$! > mono.pid
 NGINX = nginx -p $(CURDIR)/ -c nginx.conf
 
 test: database build host
@@ -6,7 +7,7 @@ test: database build host
 	dotnet test tests; status=$$?; $(MAKE) stop; exit $$status
 
 start: database build
-	fastcgi-mono-server4 /applications=/:$(CURDIR)/src /socket=tcp:127.0.0.1:9000 > mono.log 2>&1 &
+	$(MONO)
 	$(NGINX) -g 'daemon off;'
 
 install:
@@ -22,7 +23,7 @@ build: install
 	dotnet build stubs/ZipForge
 
 host:
-	fastcgi-mono-server4 /applications=/:$(CURDIR)/src /socket=tcp:127.0.0.1:9000 > mono.log 2>&1 & echo $$! > mono.pid
+	$(MONO)
 	$(NGINX)
 	for i in $$(seq 60); do curl -sf -o /dev/null http://127.0.0.1:8080/Logout.aspx && break; sleep 2; done
 
