@@ -10,7 +10,7 @@ public class ExportMacDataTests
     static readonly DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
     static readonly DateTime last = first.AddMonths(1).AddDays(-1);
 
-    static async Task<HttpResponseMessage> Post(string target, string argument, DateTime from, DateTime to, string franchise = "rdoFranchiseRequest")
+    static async Task<HttpResponseMessage> Post(string target, string argument, DateTime from, DateTime to, string franchise = "rdoFranchiseRequest", string dayTo = null)
     {
         string page = await client.GetStringAsync(PageUrl);
         var form = new Dictionary<string, string>
@@ -18,7 +18,7 @@ public class ExportMacDataTests
             ["__VIEWSTATE"] = Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value,
             ["__EVENTTARGET"] = target, ["__EVENTARGUMENT"] = argument, ["franchise"] = franchise,
             ["ddlDay"] = from.Day.ToString(), ["ddlMonth"] = from.Month.ToString(), ["ddlYear"] = from.Year.ToString(),
-            ["ddlDayTo"] = to.Day.ToString(), ["ddlMonthTo"] = to.Month.ToString(), ["ddlYearTo"] = to.Year.ToString(),
+            ["ddlDayTo"] = dayTo ?? to.Day.ToString(), ["ddlMonthTo"] = to.Month.ToString(), ["ddlYearTo"] = to.Year.ToString(),
         };
         return await client.PostAsync(PageUrl, new FormUrlEncodedContent(form));
     }
@@ -44,6 +44,7 @@ public class ExportMacDataTests
         string page = await client.GetStringAsync(PageUrl);
         Assert.Matches("name=\"ddlDay\"[^>]*>\\s*<option selected=\"selected\" value=\"1\">", page);
         Assert.Contains("<option selected=\"selected\" value=\"" + last.Day + "\">", page);
+        Assert.Contains("require_var = {\"staffId\":1, \"langId\":0}", await client.GetStringAsync("http://127.0.0.1:8080/Inventory/ExportMacData.aspx?StaffID=1"));
         HttpResponseMessage response = await client.GetAsync("http://127.0.0.1:8080/Inventory/ExportMacData.aspx");
         Assert.EndsWith("/Logout.aspx", response.RequestMessage!.RequestUri!.AbsolutePath);
     }
@@ -84,5 +85,7 @@ public class ExportMacDataTests
         string reason = "No document found between " + first.AddYears(-1).ToString("dd/MM/yyyy");
         Assert.Contains(reason, await response.Content.ReadAsStringAsync());
         Assert.Contains(reason, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../src/LogFiles/ErrorLog.txt")));
+        response = await Post("btnSale", "", new DateTime(2020, 4, 1), new DateTime(2020, 4, 1), dayTo: "31");
+        Assert.Contains("No document found between 01/04/2020 and 30/04/2020", await response.Content.ReadAsStringAsync());
     }
 }

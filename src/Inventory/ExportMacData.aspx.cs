@@ -79,9 +79,9 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
             }
 
             conn = dbUtil.EstablishConnection();
-            Require_var.Text = "<script type=\"text/javascript\"> require_var = {\"staffId\":" + Request.Params.Get("StaffID") + ", \"langId\":" + Request.Params.Get("LangID") + "}</script>";
             staffId = Convert.ToInt16(Request.Params.Get("StaffID"));
             langId = Convert.ToInt16(Request.Params.Get("LangID"));
+            Require_var.Text = "<script type=\"text/javascript\"> require_var = {\"staffId\":" + staffId + ", \"langId\":" + langId + "}</script>";
             //**** Get dbShopId From WEB.Config
             try
             {
@@ -136,8 +136,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), int.Parse(ddlDay.SelectedValue));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), int.Parse(ddlDayTo.SelectedValue));
+        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
+        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
 
         //** Requette Data From SErver
         JavaScriptSerializer serializer = new JavaScriptSerializer();
@@ -194,8 +194,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), int.Parse(ddlDay.SelectedValue));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), int.Parse(ddlDayTo.SelectedValue));
+        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
+        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
 
         if (posInv.ImportExportDataFromMAC5_ExportDataToMAC4ToTextFile(POSInventoryPOROModule.ExportToMAC5DataType.SaleDocument, path, defaultInv, exportDateFrom, exportDateTo, "1", ref refResultText))
         {
@@ -217,8 +217,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), int.Parse(ddlDay.SelectedValue));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), int.Parse(ddlDayTo.SelectedValue));
+        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
+        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
 
         if (posInv.ImportExportDataFromMAC5_ExportDataToMAC4ToTextFile(POSInventoryPOROModule.ExportToMAC5DataType.ReceiveBranchDocument, path, defaultInv, exportDateFrom, exportDateTo, "1", ref refResultText))
         {
@@ -240,8 +240,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), int.Parse(ddlDay.SelectedValue));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), int.Parse(ddlDayTo.SelectedValue));
+        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
+        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
         ExportToMAC5DataType i_ExportMethod;
 
         if (rdoFranchiseRequest.Checked)
