@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 using MySql.Data.MySqlClient;
 using POSMySQL.POSControl;
 using POSInventoryPOROModule;
@@ -131,13 +132,21 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
 
             
 
+    //*** A day past the month's end, such as 31 in April, is cut to the month's last day
+    private DateTime ExportDate(DropDownList yearList, DropDownList monthList, DropDownList dayList)
+    {
+        int year = int.Parse(yearList.SelectedValue);
+        int month = int.Parse(monthList.SelectedValue);
+        return new DateTime(year, month, Math.Min(int.Parse(dayList.SelectedValue), DateTime.DaysInMonth(year, month)));
+    }
+
     //*** Export All Send to Mac5
     protected void ExportTransfer(object sender, EventArgs e)
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
+        exportDateFrom = ExportDate(ddlYear, ddlMonth, ddlDay);
+        exportDateTo = ExportDate(ddlYearTo, ddlMonthTo, ddlDayTo);
 
         //** Requette Data From SErver
         JavaScriptSerializer serializer = new JavaScriptSerializer();
@@ -194,8 +203,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
+        exportDateFrom = ExportDate(ddlYear, ddlMonth, ddlDay);
+        exportDateTo = ExportDate(ddlYearTo, ddlMonthTo, ddlDayTo);
 
         if (posInv.ImportExportDataFromMAC5_ExportDataToMAC4ToTextFile(POSInventoryPOROModule.ExportToMAC5DataType.SaleDocument, path, defaultInv, exportDateFrom, exportDateTo, "1", ref refResultText))
         {
@@ -217,8 +226,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
+        exportDateFrom = ExportDate(ddlYear, ddlMonth, ddlDay);
+        exportDateTo = ExportDate(ddlYearTo, ddlMonthTo, ddlDayTo);
 
         if (posInv.ImportExportDataFromMAC5_ExportDataToMAC4ToTextFile(POSInventoryPOROModule.ExportToMAC5DataType.ReceiveBranchDocument, path, defaultInv, exportDateFrom, exportDateTo, "1", ref refResultText))
         {
@@ -240,8 +249,8 @@ public partial class Inventory_ExportMacData : System.Web.UI.Page
     {
         DeleteMacFile();
 
-        exportDateFrom = new DateTime(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue), Math.Min(int.Parse(ddlDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYear.SelectedValue), int.Parse(ddlMonth.SelectedValue))));
-        exportDateTo = new DateTime(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue), Math.Min(int.Parse(ddlDayTo.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlYearTo.SelectedValue), int.Parse(ddlMonthTo.SelectedValue))));
+        exportDateFrom = ExportDate(ddlYear, ddlMonth, ddlDay);
+        exportDateTo = ExportDate(ddlYearTo, ddlMonthTo, ddlDayTo);
         ExportToMAC5DataType i_ExportMethod;
 
         if (rdoFranchiseRequest.Checked)
